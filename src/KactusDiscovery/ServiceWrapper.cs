@@ -1,0 +1,23 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Opens a session channel of contract T to the application server at host valueA and TCP
+    /// port valueB, on the endpoint named after T without its leading I.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1)));
+            Channel = factory.CreateChannel();
+        }
+
+        /// <summary>
+        /// The open channel; it is also an IClientChannel.
+        /// </summary>
+        public T Channel { get; private set; }
+    }
+}
