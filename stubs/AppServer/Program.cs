@@ -1,5 +1,5 @@
 // Stand-in for the application server that KSlParan talks to, which can't be had here: it hosts
-// IKSlParanWCF on net.tcp at localhost and answers each call from its arguments and from what the
+// IKSlParanWCF on net.tcp at 127.0.0.1 and answers each call from its arguments and from what the
 // session was told before. Usage: AppServer.exe PORT
 using System;
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ namespace AppServer
         }
 
         /// <summary>
-        /// Opens the service at net.tcp://localhost:port/KSlParanWCF with the binding ServiceWrapper uses.
+        /// Opens the service at net.tcp://127.0.0.1:port/KSlParanWCF (loopback only) with the binding ServiceWrapper uses.
         /// </summary>
         public static ServiceHost Iniciar(int port)
         {
