@@ -222,7 +222,7 @@ namespace KSlParanBD{
             } catch (TimeoutException ex) {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return -1;
             } catch (Exception ex) {
                 throw new COMException(ex.Message);
             }
@@ -375,8 +375,11 @@ namespace KSlParanBD{
             g_valueA = valueA;
             g_valueB = valueB;
             
+            // The previous channel, if any, is aborted so its connection is released.
+            if (com != null) {
+                ((IClientChannel) com).Abort();
+            }
             var serviceWrapper = new ServiceWrapper<IKSlParanWCF>(valueA, valueB);
-            // Replaces the previous channel without closing it.
             com = serviceWrapper.Channel; // KactusDiscovery version
 
         }

@@ -60,6 +60,12 @@ public class KSlParanTests : IDisposable
 
         Assert.NotEqual(0, Conectar(Port).ProgramLogin(new object[] { "ana", "" }, out dataOut, out error));
         Assert.Equal("Usuario y clave son obligatorios", error);
+
+        int port = PuertoLibre();
+        var host = AppServer.Program.Iniciar(port);
+        var kslParan = Ingresar(port);
+        host.Close();
+        Assert.NotEqual(0, kslParan.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out error));
     }
 
     [Fact]
