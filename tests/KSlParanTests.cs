@@ -50,6 +50,18 @@ public class KSlParanTests : IDisposable
         return kslParan;
     }
 
+    /// <summary>
+    /// A client logged in to a server of its own that is then stopped, so its session drops.
+    /// </summary>
+    private KSlParan IngresarYDetenerServidor()
+    {
+        int port = PuertoLibre();
+        var host = AppServer.Program.Iniciar(port);
+        var kslParan = Ingresar(port);
+        host.Close();
+        return kslParan;
+    }
+
     [Fact]
     public void ProgramLogin_AceptaUsuarioYRechazaClaveVacia()
     {
@@ -61,11 +73,7 @@ public class KSlParanTests : IDisposable
         Assert.NotEqual(0, Conectar(Port).ProgramLogin(new object[] { "ana", "" }, out dataOut, out error));
         Assert.Equal("Usuario y clave son obligatorios", error);
 
-        int port = PuertoLibre();
-        var host = AppServer.Program.Iniciar(port);
-        var kslParan = Ingresar(port);
-        host.Close();
-        Assert.NotEqual(0, kslParan.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out error));
+        Assert.NotEqual(0, IngresarYDetenerServidor().ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out error));
     }
 
     [Fact]
@@ -195,10 +203,7 @@ public class KSlParanTests : IDisposable
         ex = Assert.Throws<COMException>(() => Conectar(Port).Generic(new object[] { "x" }, out dataOut));
         Assert.Equal("Debe ingresar con ProgramLogin antes de esta llamada", ex.Message);
 
-        int port = PuertoLibre();
-        var host = AppServer.Program.Iniciar(port);
-        var kslParan = Ingresar(port);
-        host.Close();
+        var kslParan = IngresarYDetenerServidor();
         ex = Assert.Throws<COMException>(() => kslParan.BuscarFechaServidor());
         Assert.EndsWith("ingrese nuevamente", ex.Message);
     }
