@@ -14,7 +14,7 @@ namespace KSlParanBD
         /// <summary>
         /// Must be called before any other member, since it creates the channel they all use.
         /// </summary>
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String host, String port);
         int ProgramLogin(object p_data_in,out object p_data_out,out string p_txtError);
         int Generic(object pDataIN,out object pDataOUT);
         DateTime BuscarFechaServidor();

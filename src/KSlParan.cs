@@ -35,8 +35,8 @@ namespace KSlParanBD{
         /// Connection arguments remembered so InicializaServer can rebuild the channel with the
         /// same values.
         /// </summary>
-        private String g_valueA;
-        private String g_valueB;
+        private String g_host;
+        private String g_port;
         /// <summary>
         /// Text appended to timeout and communication errors, telling the user the idle time was
         /// exceeded and they must log in again.
@@ -360,7 +360,7 @@ namespace KSlParanBD{
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // Calls ProgramLogin, which rewrites g_data_in with the same value and fills
             // g_data_out and g_Txterror.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0) {
@@ -369,17 +369,17 @@ namespace KSlParanBD{
         }
 
         //Initializes the connection to the kactus application server
-        public void Set_Appserver(string valueA, string valueB) {
+        public void Set_Appserver(string host, string port) {
             // Saved before creating the channel so a reconnect uses the same arguments even if
             // this call later fails.
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             
             // The previous channel, if any, is aborted so its connection is released.
             if (com != null) {
                 ((IClientChannel) com).Abort();
             }
-            var serviceWrapper = new ServiceWrapper<IKSlParanWCF>(valueA, valueB);
+            var serviceWrapper = new ServiceWrapper<IKSlParanWCF>(host, port);
             com = serviceWrapper.Channel; // KactusDiscovery version
 
         }
