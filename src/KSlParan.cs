@@ -1,10 +1,7 @@
 using Midas;
 using System;
-using System.Runtime.CompilerServices;
-using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
 using KactusDiscovery;
 using KSlParanBD.ServiceReference;
 
@@ -83,7 +80,7 @@ namespace KSlParanBD{
             object[] paramArray;
             // The contract takes object[]; a scalar such as 5 becomes { 5 } and an array is passed
             // unchanged.
-            if (Params is object[] && !(Params is DBNull)) {
+            if (Params is object[]) {
                 paramArray = (object[]) Params;
             } else {
                 paramArray = new object[1];
@@ -306,8 +303,7 @@ namespace KSlParanBD{
         {
             try {
                 object[] dataIn = (object[]) pDataIN;
-                int result = com.GenerarRMT(dataIn);
-                return result;
+                return com.GenerarRMT(dataIn);
             } catch (FaultException ex) {
                 throw new COMException(ex.Message);
             } catch (CommunicationException ex) {
@@ -391,7 +387,7 @@ namespace KSlParanBD{
                 if (((IClientChannel) com).State == CommunicationState.Faulted) {
                     ((IClientChannel) com).Abort();
                 } else {
-                    ((ICommunicationObject) (IClientChannel) com).Close();
+                    ((IClientChannel) com).Close();
                 }
             }
         }
